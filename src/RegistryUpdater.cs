@@ -107,7 +107,7 @@ namespace AddPrintableCal
             {
                 // Only the exception message is shown; earlier successful writes stay in place,
                 // and their result lines are still returned with this one.
-                returnMessage.AppendLine($"An error occurred. Please contact support@calendar-vendor.example for assistance.{Environment.NewLine}E" +
+                returnMessage.AppendLine($"An error occurred. Please contact support@calendar-vendor.example for assistance.{Environment.NewLine}" +
                                          $"{Environment.NewLine}Error details:" +
                                          $"{Environment.NewLine}{ex.Message}");
             }
