@@ -44,17 +44,17 @@ namespace AddPrintableCal
                     }
 
                     // Open Base Registry Key
-                    RegistryKey rkBase = Registry.CurrentUser.OpenSubKey("Software\\Microsoft", true) ?? Registry.CurrentUser.CreateSubKey("Software\\Microsoft");
+                    using RegistryKey rkBase = Registry.CurrentUser.OpenSubKey("Software\\Microsoft", true) ?? Registry.CurrentUser.CreateSubKey("Software\\Microsoft");
                     // Each key is opened writable first and created only when absent, so existing
                     // settings under it are kept.
-                    RegistryKey rkBaseOffice = rkBase.OpenSubKey("Office", true) ?? rkBase.CreateSubKey("Office");
-                    RegistryKey rkWindowsExcel = rkBaseOffice.OpenSubKey("Excel", true) ?? rkBaseOffice.CreateSubKey("Excel");
-                    RegistryKey rkWindowsWord = rkBaseOffice.OpenSubKey("Word", true) ?? rkBaseOffice.CreateSubKey("Word");
-                    RegistryKey rkWindowsPowerPoint = rkBaseOffice.OpenSubKey("PowerPoint", true) ?? rkBaseOffice.CreateSubKey("PowerPoint");
+                    using RegistryKey rkBaseOffice = rkBase.OpenSubKey("Office", true) ?? rkBase.CreateSubKey("Office");
+                    using RegistryKey rkWindowsExcel = rkBaseOffice.OpenSubKey("Excel", true) ?? rkBaseOffice.CreateSubKey("Excel");
+                    using RegistryKey rkWindowsWord = rkBaseOffice.OpenSubKey("Word", true) ?? rkBaseOffice.CreateSubKey("Word");
+                    using RegistryKey rkWindowsPowerPoint = rkBaseOffice.OpenSubKey("PowerPoint", true) ?? rkBaseOffice.CreateSubKey("PowerPoint");
 
-                    RegistryKey rkWindowsExcelAddins = rkWindowsExcel.OpenSubKey("Addins", true) ?? rkWindowsExcel.CreateSubKey("Addins");
-                    RegistryKey rkWindowsWordAddins = rkWindowsWord.OpenSubKey("Addins", true) ?? rkWindowsWord.CreateSubKey("Addins");
-                    RegistryKey rkWindowsPowerPointAddins = rkWindowsPowerPoint.OpenSubKey("Addins", true) ?? rkWindowsPowerPoint.CreateSubKey("Addins");
+                    using RegistryKey rkWindowsExcelAddins = rkWindowsExcel.OpenSubKey("Addins", true) ?? rkWindowsExcel.CreateSubKey("Addins");
+                    using RegistryKey rkWindowsWordAddins = rkWindowsWord.OpenSubKey("Addins", true) ?? rkWindowsWord.CreateSubKey("Addins");
+                    using RegistryKey rkWindowsPowerPointAddins = rkWindowsPowerPoint.OpenSubKey("Addins", true) ?? rkWindowsPowerPoint.CreateSubKey("Addins");
 
                     // OpenSubKey with write access and CreateSubKey both return a key or throw, so
                     // this branch is the one that normally runs.
@@ -62,7 +62,7 @@ namespace AddPrintableCal
                     {
                         // CreateSubKey also opens an existing key, so running twice overwrites the
                         // same values instead of adding duplicates.
-                        RegistryKey rkBaseConfigurationMenu = rkWindowsExcelAddins.CreateSubKey("PrintableCal");
+                        using RegistryKey rkBaseConfigurationMenu = rkWindowsExcelAddins.CreateSubKey("PrintableCal");
                         rkBaseConfigurationMenu.SetValue("Description", "Easily create and customize printable calendars that can include data from a variety of sources.");
                         rkBaseConfigurationMenu.SetValue("FriendlyName", "PrintableCal");
                         rkBaseConfigurationMenu.SetValue("LoadBehavior", loadBehavior);
@@ -76,7 +76,7 @@ namespace AddPrintableCal
 
                     if (rkWindowsWordAddins != null)
                     {
-                        RegistryKey rkBaseConfigurationMenu = rkWindowsWordAddins.CreateSubKey("PrintableCal");
+                        using RegistryKey rkBaseConfigurationMenu = rkWindowsWordAddins.CreateSubKey("PrintableCal");
                         rkBaseConfigurationMenu.SetValue("Description", "Easily create and customize printable calendars that can include data from a variety of sources.");
                         rkBaseConfigurationMenu.SetValue("FriendlyName", "PrintableCal");
                         rkBaseConfigurationMenu.SetValue("LoadBehavior", loadBehavior);
@@ -90,7 +90,7 @@ namespace AddPrintableCal
 
                     if (rkWindowsPowerPointAddins != null)
                     {
-                        RegistryKey rkBaseConfigurationMenu = rkWindowsPowerPointAddins.CreateSubKey("PrintableCal");
+                        using RegistryKey rkBaseConfigurationMenu = rkWindowsPowerPointAddins.CreateSubKey("PrintableCal");
                         rkBaseConfigurationMenu.SetValue("Description", "Easily create and customize printable calendars that can include data from a variety of sources.");
                         rkBaseConfigurationMenu.SetValue("FriendlyName", "PrintableCal");
                         rkBaseConfigurationMenu.SetValue("LoadBehavior", loadBehavior);
