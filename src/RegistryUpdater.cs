@@ -48,25 +48,25 @@ namespace AddPrintableCal
                     // Each key is opened writable first and created only when absent, so existing
                     // settings under it are kept.
                     using RegistryKey rkBaseOffice = rkBase.OpenSubKey("Office", true) ?? rkBase.CreateSubKey("Office");
-                    using RegistryKey rkWindowsExcel = rkBaseOffice.OpenSubKey("Excel", true) ?? rkBaseOffice.CreateSubKey("Excel");
-                    using RegistryKey rkWindowsWord = rkBaseOffice.OpenSubKey("Word", true) ?? rkBaseOffice.CreateSubKey("Word");
-                    using RegistryKey rkWindowsPowerPoint = rkBaseOffice.OpenSubKey("PowerPoint", true) ?? rkBaseOffice.CreateSubKey("PowerPoint");
+                    using RegistryKey rkOfficeExcel = rkBaseOffice.OpenSubKey("Excel", true) ?? rkBaseOffice.CreateSubKey("Excel");
+                    using RegistryKey rkOfficeWord = rkBaseOffice.OpenSubKey("Word", true) ?? rkBaseOffice.CreateSubKey("Word");
+                    using RegistryKey rkOfficePowerPoint = rkBaseOffice.OpenSubKey("PowerPoint", true) ?? rkBaseOffice.CreateSubKey("PowerPoint");
 
-                    using RegistryKey rkWindowsExcelAddins = rkWindowsExcel.OpenSubKey("Addins", true) ?? rkWindowsExcel.CreateSubKey("Addins");
-                    using RegistryKey rkWindowsWordAddins = rkWindowsWord.OpenSubKey("Addins", true) ?? rkWindowsWord.CreateSubKey("Addins");
-                    using RegistryKey rkWindowsPowerPointAddins = rkWindowsPowerPoint.OpenSubKey("Addins", true) ?? rkWindowsPowerPoint.CreateSubKey("Addins");
+                    using RegistryKey rkOfficeExcelAddins = rkOfficeExcel.OpenSubKey("Addins", true) ?? rkOfficeExcel.CreateSubKey("Addins");
+                    using RegistryKey rkOfficeWordAddins = rkOfficeWord.OpenSubKey("Addins", true) ?? rkOfficeWord.CreateSubKey("Addins");
+                    using RegistryKey rkOfficePowerPointAddins = rkOfficePowerPoint.OpenSubKey("Addins", true) ?? rkOfficePowerPoint.CreateSubKey("Addins");
 
                     // OpenSubKey with write access and CreateSubKey both return a key or throw, so
                     // this branch is the one that normally runs.
-                    if (rkWindowsExcelAddins != null)
+                    if (rkOfficeExcelAddins != null)
                     {
                         // CreateSubKey also opens an existing key, so running twice overwrites the
                         // same values instead of adding duplicates.
-                        using RegistryKey rkBaseConfigurationMenu = rkWindowsExcelAddins.CreateSubKey("PrintableCal");
-                        rkBaseConfigurationMenu.SetValue("Description", "Easily create and customize printable calendars that can include data from a variety of sources.");
-                        rkBaseConfigurationMenu.SetValue("FriendlyName", "PrintableCal");
-                        rkBaseConfigurationMenu.SetValue("LoadBehavior", loadBehavior);
-                        rkBaseConfigurationMenu.SetValue("Manifest", @"file:///" + $@"{pcalPath}" + @"\PrintableCalExcel.vsto" + @"|vstolocal");
+                        using RegistryKey rkAddin = rkOfficeExcelAddins.CreateSubKey("PrintableCal");
+                        rkAddin.SetValue("Description", "Easily create and customize printable calendars that can include data from a variety of sources.");
+                        rkAddin.SetValue("FriendlyName", "PrintableCal");
+                        rkAddin.SetValue("LoadBehavior", loadBehavior);
+                        rkAddin.SetValue("Manifest", @"file:///" + $@"{pcalPath}" + @"\PrintableCalExcel.vsto" + @"|vstolocal");
                         returnMessage.AppendLine("PrintableCal has been successfully added to Excel.");
                     }
                     else
@@ -74,13 +74,13 @@ namespace AddPrintableCal
                         returnMessage.AppendLine("Unable to add PrintableCal to Excel. Please ensure Excel 2007 or later has been installed.");
                     }
 
-                    if (rkWindowsWordAddins != null)
+                    if (rkOfficeWordAddins != null)
                     {
-                        using RegistryKey rkBaseConfigurationMenu = rkWindowsWordAddins.CreateSubKey("PrintableCal");
-                        rkBaseConfigurationMenu.SetValue("Description", "Easily create and customize printable calendars that can include data from a variety of sources.");
-                        rkBaseConfigurationMenu.SetValue("FriendlyName", "PrintableCal");
-                        rkBaseConfigurationMenu.SetValue("LoadBehavior", loadBehavior);
-                        rkBaseConfigurationMenu.SetValue("Manifest", @"file:///" + $@"{pcalPath}" + @"\PrintableCalWord.vsto" + @"|vstolocal");
+                        using RegistryKey rkAddin = rkOfficeWordAddins.CreateSubKey("PrintableCal");
+                        rkAddin.SetValue("Description", "Easily create and customize printable calendars that can include data from a variety of sources.");
+                        rkAddin.SetValue("FriendlyName", "PrintableCal");
+                        rkAddin.SetValue("LoadBehavior", loadBehavior);
+                        rkAddin.SetValue("Manifest", @"file:///" + $@"{pcalPath}" + @"\PrintableCalWord.vsto" + @"|vstolocal");
                         returnMessage.AppendLine("PrintableCal has been successfully added to Word.");
                     }
                     else
@@ -88,13 +88,13 @@ namespace AddPrintableCal
                         returnMessage.AppendLine("Unable to add PrintableCal to Word. Please ensure Word 2007 or later has been installed.");
                     }
 
-                    if (rkWindowsPowerPointAddins != null)
+                    if (rkOfficePowerPointAddins != null)
                     {
-                        using RegistryKey rkBaseConfigurationMenu = rkWindowsPowerPointAddins.CreateSubKey("PrintableCal");
-                        rkBaseConfigurationMenu.SetValue("Description", "Easily create and customize printable calendars that can include data from a variety of sources.");
-                        rkBaseConfigurationMenu.SetValue("FriendlyName", "PrintableCal");
-                        rkBaseConfigurationMenu.SetValue("LoadBehavior", loadBehavior);
-                        rkBaseConfigurationMenu.SetValue("Manifest", @"file:///" + $@"{pcalPath}" + @"\PrintableCalPowerPoint.vsto" + @"|vstolocal");
+                        using RegistryKey rkAddin = rkOfficePowerPointAddins.CreateSubKey("PrintableCal");
+                        rkAddin.SetValue("Description", "Easily create and customize printable calendars that can include data from a variety of sources.");
+                        rkAddin.SetValue("FriendlyName", "PrintableCal");
+                        rkAddin.SetValue("LoadBehavior", loadBehavior);
+                        rkAddin.SetValue("Manifest", @"file:///" + $@"{pcalPath}" + @"\PrintableCalPowerPoint.vsto" + @"|vstolocal");
                         returnMessage.AppendLine("PrintableCal has been successfully added to PowerPoint.");
                     }
                     else
