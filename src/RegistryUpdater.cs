@@ -66,7 +66,7 @@ namespace AddPrintableCal
                         rkAddin.SetValue("Description", "Easily create and customize printable calendars that can include data from a variety of sources.");
                         rkAddin.SetValue("FriendlyName", "PrintableCal");
                         rkAddin.SetValue("LoadBehavior", loadBehavior);
-                        rkAddin.SetValue("Manifest", @"file:///" + $@"{pcalPath}" + @"\PrintableCalExcel.vsto" + @"|vstolocal");
+                        rkAddin.SetValue("Manifest", @"file:///" + pcalPath + @"\PrintableCalExcel.vsto|vstolocal");
                         returnMessage.AppendLine("PrintableCal has been successfully added to Excel.");
                     }
                     else
@@ -80,7 +80,7 @@ namespace AddPrintableCal
                         rkAddin.SetValue("Description", "Easily create and customize printable calendars that can include data from a variety of sources.");
                         rkAddin.SetValue("FriendlyName", "PrintableCal");
                         rkAddin.SetValue("LoadBehavior", loadBehavior);
-                        rkAddin.SetValue("Manifest", @"file:///" + $@"{pcalPath}" + @"\PrintableCalWord.vsto" + @"|vstolocal");
+                        rkAddin.SetValue("Manifest", @"file:///" + pcalPath + @"\PrintableCalWord.vsto|vstolocal");
                         returnMessage.AppendLine("PrintableCal has been successfully added to Word.");
                     }
                     else
@@ -94,7 +94,7 @@ namespace AddPrintableCal
                         rkAddin.SetValue("Description", "Easily create and customize printable calendars that can include data from a variety of sources.");
                         rkAddin.SetValue("FriendlyName", "PrintableCal");
                         rkAddin.SetValue("LoadBehavior", loadBehavior);
-                        rkAddin.SetValue("Manifest", @"file:///" + $@"{pcalPath}" + @"\PrintableCalPowerPoint.vsto" + @"|vstolocal");
+                        rkAddin.SetValue("Manifest", @"file:///" + pcalPath + @"\PrintableCalPowerPoint.vsto|vstolocal");
                         returnMessage.AppendLine("PrintableCal has been successfully added to PowerPoint.");
                     }
                     else
