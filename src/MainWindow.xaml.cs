@@ -15,7 +15,7 @@ namespace AddPrintableCal
             // next start.
             InfoText.Text = "This utility will add PrintableCal to Microsoft Excel, Word, and PowerPoint under the current user account. " +
                                     "This may be necessary if PrintableCal was installed under a different user account on the current computer." + 
-                                    $"{Environment.NewLine}{Environment.NewLine}Please exit all instances of Excel, Word, and PowerPoint. Click Next to continue."; ;
+                                    $"{Environment.NewLine}{Environment.NewLine}Please exit all instances of Excel, Word, and PowerPoint. Click Next to continue.";
         }
 
         private void NextButton_Click(object sender, RoutedEventArgs e)
